@@ -153,3 +153,138 @@ public class FIELDref {
     [System.Xml.Serialization.XmlAttributeAttribute(DataType="IDREF")]
     public string @ref;
 }
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+public enum VOTABLEVersion {
+    
+    [System.Xml.Serialization.XmlEnumAttribute("1.1")]
+    Item11,
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+public enum dataType {
+    boolean,
+    bit,
+    unsignedByte,
+    @short,
+    @int,
+    @long,
+    @char,
+    unicodeChar,
+    @float,
+    @double,
+    floatComplex,
+    doubleComplex,
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+public enum encodingType {
+    gzip,
+    base64,
+    dynamic,
+    none,
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+public enum STREAMType {
+    locator,
+    other,
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+public enum STREAMActuate {
+    onLoad,
+    onRequest,
+    other,
+    none,
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class COOSYS {
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="ID")]
+    public string ID;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public string system;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class PARAM {
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="token")]
+    public string name;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public string value;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class INFO {
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="token")]
+    public string name;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public string value;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class RESOURCE {
+    
+    [System.Xml.Serialization.XmlElementAttribute("TABLE")]
+    public TABLE[] TABLE;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class TABLE {
+    
+    [System.Xml.Serialization.XmlElementAttribute("FIELD")]
+    public FIELD[] FIELD;
+    
+    public DATA DATA;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="token")]
+    public string name;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class FIELD {
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="ID")]
+    public string ID;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="token")]
+    public string name;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute(DataType="token")]
+    public string ucd;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public dataType datatype;
+    
+    [System.Xml.Serialization.XmlAttributeAttribute()]
+    public string arraysize;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class TABLEDATA {
+    
+    [System.Xml.Serialization.XmlElementAttribute("TR")]
+    public TR[] TR;
+}
+
+[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd")]
+[System.Xml.Serialization.XmlRootAttribute(Namespace="http://vizier.u-strasbg.fr/xml/VOTable-1.1.xsd", IsNullable=false)]
+public class TR {
+    
+    [System.Xml.Serialization.XmlElementAttribute("TD")]
+    public TD[] TD;
+}

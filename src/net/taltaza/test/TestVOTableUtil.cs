@@ -312,8 +312,7 @@ public class TestVOTableUtil
 	TR[] trs = ((TABLEDATA) vot.RESOURCE[0].TABLE[0].DATA.Item).TR;
 
 	XmlSerializer s1 = new XmlSerializer(typeof(VOTABLE));
-        // Absolute Windows path; the test needs c:\temp to exist and be writable.
-        String xmlfile = "c:\\temp\\vottest.xml";
+        String xmlfile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vottest.xml");
         XmlTextWriter writer =
                                  new XmlTextWriter(xmlfile,System.Text.Encoding.UTF8);
         s1.Serialize(writer, vot);
