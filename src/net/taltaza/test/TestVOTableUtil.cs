@@ -6,6 +6,9 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Data;
 using System.Data.SqlClient;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using net.taltaza.VOTable;
 
 namespace net.taltaza.test 
@@ -17,6 +20,7 @@ public class TestLaxParser
     {
     }
 
+    [Test]
     public void TestAllConeJsp()
     {
 
@@ -39,6 +43,7 @@ public class TestLaxParser
 
     }
 
+    [Test]
     public void TestAllJavaVot() 
     {
 
@@ -58,6 +63,7 @@ public class TestLaxParser
 	}
 
     }
+    [Test]
     public void TestDataSetXYZ() 
     {
 	LaxVotableParser p = new 
@@ -83,8 +89,13 @@ public class TestLaxParser
 	    Console.Out.WriteLine(i + " " + row[i] + " " + dt.Columns[i].DataType);
 	}
 	VOTableUtil.makeXYZ(dt);
+	double ra = (float) row["ra"] * Math.PI / 180, dec = (float) row["dec"] * Math.PI / 180;
+	Assert.AreEqual(Math.Cos(dec) * Math.Cos(ra), (double) row["x"], 1e-9, "x");
+	Assert.AreEqual(Math.Cos(dec) * Math.Sin(ra), (double) row["y"], 1e-9, "y");
+	Assert.AreEqual(Math.Sin(dec), (double) row["z"], 1e-9, "z");
     }
 
+    [Test]
     public void TestDataSetVizier() 
     {
 	LaxVotableParser p = new LaxVotableParser("../AbellCatalog.xml");
@@ -121,6 +132,7 @@ public class TestLaxParser
 	    }
 	}
     }
+    [Test]
     public void TestDataSetVizierReadAll() 
     {
 	LaxVotableParser p = new LaxVotableParser("../AbellCatalog.xml");
@@ -134,6 +146,72 @@ public class TestLaxParser
 	{
 	    Console.Out.WriteLine(i + " " + ds.Tables[i].TableName);
 	}
+    }
+
+    private static LaxVotableParser ParseString(string xml)
+    {
+	return new LaxVotableParser(new XmlTextReader(new System.IO.StringReader(xml)));
+    }
+
+    [Test]
+    public void TestReaderRules()
+    {
+	LaxVotableParser p = ParseString("<VOTABLE><RESOURCE><table Name='a'>\n<field NAME='x' DataType='INT'/>"
+	    + "<DATA><TABLEDATA><TR><TD>1</TD></TR><TR><TD>2</TD></TR></TABLEDATA></DATA></table>\n"
+	    + "<TABLE name='b' id='t2'>\n<FIELD name='y' datatype='single'/><TR><TD>3</TD></TR></TABLE></RESOURCE></VOTABLE>");
+	Assert.AreEqual("a", p.tableName);
+	Assert.AreEqual("x", p.fields[0].name);
+	Assert.AreEqual(dataType.@int, p.fields[0].datatype);
+	Assert.AreEqual("1", p.getNextRow()[0]);
+	Assert.IsTrue(p.hasNext);
+	Assert.AreEqual("2", p.getNextRow()[0]);
+	// The next TABLE ends the rows of the first and is already described.
+	Assert.IsFalse(p.hasNext);
+	Assert.IsTrue(p.hasNextTable);
+	Assert.AreEqual("b", p.tableName);
+	Assert.AreEqual("t2", p.tableID);
+	Assert.Throws<Exception>(() => p.getNextRow());
+	p.readToNextTable();
+	Assert.AreEqual(dataType.@float, p.fields[0].datatype);
+	Assert.AreEqual("3", p.getNextRow()[0]);
+	Assert.IsFalse(p.hasNext || p.hasNextTable);
+
+	Assert.Throws<Exception>(() => new LaxVotableParser((XmlTextReader) null));
+	Assert.Throws<Exception>(() => ParseString("<VOTABLE><TABLE><TR><TD>1</TD></TR></TABLE></VOTABLE>"));
+    }
+
+    [Test]
+    public void TestTypeNames()
+    {
+	LaxVotableParser p = new LaxVotableParser();
+	Assert.AreEqual(dataType.doubleComplex, p.getDataType("DoubleComplex"));
+	Assert.AreEqual(dataType.@float, p.getDataType("Single"));
+	Assert.AreEqual(dataType.@char, p.getDataType("decimal"));
+	Assert.AreEqual(dataType.@char, p.getDataType(null));
+	Assert.AreEqual(SqlDbType.Real, LaxVotableParser.GetSqlDBType(dataType.@float));
+	Assert.AreEqual(SqlDbType.Float, LaxVotableParser.GetSqlDBType(dataType.@double));
+	Assert.AreEqual(SqlDbType.VarChar, LaxVotableParser.GetSqlDBType(dataType.floatComplex));
+    }
+
+    [Test]
+    public void TestHttp()
+    {
+	TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+	listener.Start();
+	Task.Run(() => {
+	    using ( TcpClient client = listener.AcceptTcpClient() )
+	    {
+		NetworkStream ns = client.GetStream();
+		ns.Read(new byte[4096], 0, 4096);
+		byte[] reply = System.Text.Encoding.UTF8.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/xml\r\n\r\n"
+		    + System.IO.File.ReadAllText("../java_votable.xml"));
+		ns.Write(reply, 0, reply.Length);
+	    }
+	});
+	LaxVotableParser p = new LaxVotableParser("Http://127.0.0.1:" + ((IPEndPoint) listener.LocalEndpoint).Port + "/votable");
+	listener.Stop();
+	Assert.AreEqual("title", p.fields[0].name);
+	Assert.AreEqual("Java and the Virtual Observatory", p.getNextRow()[0]);
     }
 }
 
