@@ -6,9 +6,11 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using Microsoft.Data.Sqlite;
 using net.taltaza.VOTable;
 
 namespace net.taltaza.test 
@@ -212,6 +214,55 @@ public class TestLaxParser
 	listener.Stop();
 	Assert.AreEqual("title", p.fields[0].name);
 	Assert.AreEqual("Java and the Virtual Observatory", p.getNextRow()[0]);
+    }
+}
+
+[TestFixture]
+public class TestLoadTable
+{
+    /// <summary>
+    /// loadTable through System.Data.SqlClient into the SQL Server stand-in of stubs/SqlServer: two
+    /// loads into one table (the second appends), then one in a committed transaction.
+    /// </summary>
+    [Test]
+    public void TestLoadTableStandIn()
+    {
+	string file = System.IO.Path.GetTempFileName();
+	TcpListener server = SqlServerStandIn.Start(0, file);
+	string connstr = "Data Source=127.0.0.1," + ((IPEndPoint) server.LocalEndpoint).Port + ";User ID=u;Password=p;Pooling=false";
+	using ( SqlConnection conn = new SqlConnection(connstr) )
+	{
+	    conn.Open();
+	    SqlCommand command = new SqlCommand();
+	    command.Connection = conn;
+	    new LaxVotableParser("../abell.xml").loadTable("abell", command);
+	    new LaxVotableParser("../abell.xml").loadTable("abell", command);
+	    command.Transaction = conn.BeginTransaction();
+	    new LaxVotableParser("../abell.xml").loadTable("abell_tx", command);
+	    command.Transaction.Commit();
+	}
+	server.Stop();
+
+	using ( SqliteConnection db = new SqliteConnection("Data Source=" + file) )
+	{
+	    db.Open();
+	    SqliteCommand q = db.CreateCommand();
+	    q.CommandText = "select * from abell";
+	    LaxVotableParser p = null;
+	    int n = 0;
+	    using ( SqliteDataReader r = q.ExecuteReader() )
+		for ( ; r.Read(); n++ )
+		{
+		    if ( p == null || !p.hasNext ) p = new LaxVotableParser("../abell.xml");
+		    string[] row = p.getNextRow();
+		    for ( int i = 0; i < row.Length; i++ )
+			Assert.AreEqual(row[i], Convert.ToString(r.GetValue(i), CultureInfo.InvariantCulture));
+		}
+	    Assert.AreEqual(8, n);
+	    q.CommandText = "select count(*) from abell_tx";
+	    Assert.AreEqual(4L, q.ExecuteScalar());
+	}
+	System.IO.File.Delete(file);
     }
 }
 
