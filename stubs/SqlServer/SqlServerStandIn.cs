@@ -37,7 +37,9 @@ public class SqlServerStandIn
 		while ( true )
 		{
 		    TcpClient client = listener.AcceptTcpClient();
-		    new Thread(() => Serve(client, file)) { IsBackground = true }.Start();
+		    new Thread(() => {
+			try { Serve(client, file); } catch ( Exception ex ) { Console.Error.WriteLine(ex.Message); }
+		    }) { IsBackground = true }.Start();
 		}
 	    } catch ( Exception ) {}
 	}) { IsBackground = true }.Start();
