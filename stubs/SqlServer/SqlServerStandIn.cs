@@ -120,7 +120,7 @@ public class SqlServerStandIn
 	try
 	{
 	    SqliteCommand c = db.CreateCommand();
-	    c.CommandText = sql;
+	    c.CommandText = sql.Replace("(max)", ""); // SQLite takes no (max) length and needs none
 	    if ( ps != null ) c.Parameters.AddRange(ps);
 	    int n = c.ExecuteNonQuery();
 	    if ( env != null ) w.Write(env);
@@ -130,7 +130,7 @@ public class SqlServerStandIn
 	    string server = "stand-in";
 	    w.Write((byte) 0xAA);
 	    w.Write((ushort) (15 + 2 * ex.Message.Length + 2 * server.Length));
-	    w.Write(50000);
+	    w.Write(ex.Message.Contains("already exists") ? 2714 : 50000); // 2714: SQL Server's "already an object named"
 	    w.Write(new byte[] { 1, 16 });
 	    w.Write((ushort) ex.Message.Length);
 	    w.Write(Encoding.Unicode.GetBytes(ex.Message));

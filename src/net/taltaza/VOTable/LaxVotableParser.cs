@@ -52,9 +52,11 @@ public class LaxVotableParser
 
 	protected void setupNodes()
 	{
-	    if ( nodes != null ) return;
+	    if ( LaxVotableParser.nodes != null ) return;
 
-	    nodes = new Hashtable();
+	    // Filled in a local and published only when full, so that a parser built at the same time on
+	    // another thread never sees a half-filled table.
+	    Hashtable nodes = new Hashtable();
 	    nodes.Add("FIELD",FIELD);
 	    nodes.Add("TR",TR);
 	    nodes.Add("TD",TD);
@@ -64,14 +66,15 @@ public class LaxVotableParser
 	    nodes.Add("DATATYPE",DATATYPE);
 	    nodes.Add("UCD",UCD);
 	    nodes.Add("ID",ID);
+	    LaxVotableParser.nodes = nodes;
 	}
 	protected void setupDtypes()
 	{
-	    if ( dtypes != null ) return;
+	    if ( LaxVotableParser.dtypes != null ) return;
 
 	    // Keys are lower-case because getDataType lowers its input. "single" maps to the same
-	    // value as "float".
-	    dtypes = new Hashtable();
+	    // value as "float". Published when full, as in setupNodes.
+	    Hashtable dtypes = new Hashtable();
 	    dtypes.Add("unsignedbyte",dataType.unsignedByte);
 	    dtypes.Add("short"       ,dataType.@short);
 	    dtypes.Add("int"         ,dataType.@int);
@@ -85,7 +88,7 @@ public class LaxVotableParser
 	    dtypes.Add("bit"         ,dataType.bit);
 	    dtypes.Add("doublecomplex",dataType.doubleComplex);
 	    dtypes.Add("floatcomplex",dataType.floatComplex);
-
+	    LaxVotableParser.dtypes = dtypes;
 	}
 
     public LaxVotableParser() 
@@ -136,9 +139,8 @@ public class LaxVotableParser
 	    ArrayList fl = new ArrayList();
 	    FIELD     curField = null;
 	    bool      done = true;
-	    // The Read comes before the done check, so one extra node is consumed after the TR is
-	    // found. Here that is the node just after the TR start tag.
-	    while ( xr.Read() && done ) 
+	    // The done check comes before the Read, so the reader stays on the TR start tag.
+	    while ( done && xr.Read() ) 
 	    {
 		if ( xr.NodeType == XmlNodeType.Element ) 
 		{
@@ -177,9 +179,9 @@ public class LaxVotableParser
 
 	}
 	/// <summary>
-	/// Returns one cell per field, in document order. Text nodes are taken one after another, so an
-	/// empty TD produces no text and the later values shift left into its slot. A row with more
-	/// text nodes than fields throws IndexOutOfRange. Cells never filled stay null.
+	/// Returns one cell per field, in document order: the text of the n-th TD goes to slot n, and
+	/// text outside a TD is skipped. A row with more TDs than fields throws IndexOutOfRange. Cells
+	/// never filled, such as an empty TD, stay null.
 	/// </summary>
 	public string[] getNextRow() 
 	{
@@ -193,15 +195,17 @@ public class LaxVotableParser
 
 	    hasNext = false;
 	    int ctr = 0;
+	    int cell = -1;
 	    // The loop ends on the next TR start tag or at a new TABLE. At the end of the input,
 	    // hasNext stays false and the row collected so far is still returned.
-	    while ( xr.Read() && done ) 
+	    while ( done && xr.Read() ) 
 	    {
 		string nodename = xr.LocalName.ToUpper();
-		if ( xr.NodeType == XmlNodeType.Text) 
+		if ( xr.NodeType == XmlNodeType.Text && cell >= 0 ) 
 		{
-		    ret[ctr++] =  xr.Value;
+		    ret[cell] =  xr.Value;
 		}
+		if ( xr.NodeType == XmlNodeType.EndElement ) cell = -1;
 		if ( xr.NodeType == XmlNodeType.Element) 
 		{
 			int id = 0 ;
@@ -214,6 +218,9 @@ public class LaxVotableParser
 			}
 			switch(id)
 			{
+			    case TD : // <--- the next cell
+				cell = ctr++;
+				break;
 			    case TR : // <--- go to the next row
 				done = false;
 				hasNext = true;
@@ -402,8 +409,10 @@ public class LaxVotableParser
 		if ( theFieldName == null || theFieldName.Length == 0 ) 
 		    theFieldName = fields[i].ID;
 
+		// Text columns get (max): declared with no length, SQL Server would give them length one.
+		SqlDbType st = GetSqlDBType(fields[i].datatype);
 		theSql += "[" + (theFieldName == null ? "" : theFieldName.Replace("]", "]]")) + "] " 
-		    +  GetSqlDBType(fields[i].datatype).ToString() ;
+		    +  st.ToString() + (st == SqlDbType.VarChar || st == SqlDbType.NVarChar ? "(max)" : "");
 		
 		if(i < numFields - 1)
 		    theSql += ",";
@@ -416,7 +425,7 @@ public class LaxVotableParser
 	    try 
 	    {
 		c1.ExecuteNonQuery();
-	    } catch (Exception ex) 
+	    } catch (SqlException ex) when (ex.Number == 2714) // the table exists: the rows are appended
 	    {
 		ex = ex;
 	    }
@@ -470,7 +479,7 @@ public class LaxVotableParser
 	    switch (stringtocheck)
 	    {
         	case "unsignedbyte":
-	            return SqlDbType.VarBinary;
+	            return SqlDbType.TinyInt;
         	case "short":
 	            return SqlDbType.SmallInt;
         	case "int":

@@ -160,7 +160,7 @@ public class TestLaxParser
     {
 	LaxVotableParser p = ParseString("<VOTABLE><RESOURCE><table Name='a'>\n<field NAME='x' DataType='INT'/>"
 	    + "<DATA><TABLEDATA><TR><TD>1</TD></TR><TR><TD>2</TD></TR></TABLEDATA></DATA></table>\n"
-	    + "<TABLE name='b' id='t2'>\n<FIELD name='y' datatype='single'/><TR><TD>3</TD></TR></TABLE></RESOURCE></VOTABLE>");
+	    + "<TABLE name='b' id='t2'><FIELD name='y' datatype='single'/><TR><TD>3</TD></TR></TABLE></RESOURCE></VOTABLE>");
 	Assert.AreEqual("a", p.tableName);
 	Assert.AreEqual("x", p.fields[0].name);
 	Assert.AreEqual(dataType.@int, p.fields[0].datatype);
@@ -177,6 +177,10 @@ public class TestLaxParser
 	Assert.AreEqual(dataType.@float, p.fields[0].datatype);
 	Assert.AreEqual("3", p.getNextRow()[0]);
 	Assert.IsFalse(p.hasNext || p.hasNextTable);
+	// An empty TD keeps its slot, and text after the last row is no cell.
+	p = ParseString("<TABLE><FIELD name='a'/><FIELD name='b'/><TR><TD></TD><TD>5</TD></TR><TR><TD>4</TD><TD></TD></TR><INFO>note</INFO></TABLE>");
+	Assert.AreEqual(new string[] { null, "5" }, p.getNextRow());
+	Assert.AreEqual(new string[] { "4", null }, p.getNextRow());
 
 	Assert.Throws<Exception>(() => new LaxVotableParser((XmlTextReader) null));
 	Assert.Throws<Exception>(() => ParseString("<VOTABLE><TABLE><TR><TD>1</TD></TR></TABLE></VOTABLE>"));
@@ -193,6 +197,7 @@ public class TestLaxParser
 	Assert.AreEqual(SqlDbType.Real, LaxVotableParser.GetSqlDBType(dataType.@float));
 	Assert.AreEqual(SqlDbType.Float, LaxVotableParser.GetSqlDBType(dataType.@double));
 	Assert.AreEqual(SqlDbType.VarChar, LaxVotableParser.GetSqlDBType(dataType.floatComplex));
+	Assert.AreEqual(SqlDbType.TinyInt, LaxVotableParser.GetSqlDBType(dataType.unsignedByte));
     }
 
     [Test]
