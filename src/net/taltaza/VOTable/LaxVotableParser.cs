@@ -355,7 +355,6 @@ public class LaxVotableParser
 
 		    for ( int i = 0; i < r.Length; i++ ) 
 		    {
-			Type cls = dt.Columns[i].DataType;
 			if ( r != null && r[i] != null )
 			dr[i] =  r[i];
 

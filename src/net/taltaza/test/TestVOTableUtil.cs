@@ -425,7 +425,6 @@ public class TestVOTableUtil
 	inst.TestUlong();
 	inst.TestFloat();
 	inst.TestDataSet2VOTable();
-	int ok = 0;
     }
     [Test]
     public void _Deleted()
