@@ -427,7 +427,7 @@ public class TestVOTableUtil
 	inst.TestDataSet2VOTable();
     }
     [Test]
-    public void _Deleted()
+    public void TestTABLEDATASerializer()
     {
 	// Building the serializer is the test: XmlSerializer throws at construction if the type's
 	// attributes cannot be mapped.
